@@ -22,7 +22,7 @@ namespace ProfTraderDesktop.Core.Tests
 
             return new GroupedOrderBookModel(
                 new List<OrderBookGroupModel> { Group(101.23m, 2, 300), Group(102.34m, 1, 100), Group(103.47m, 4, 100), Group(104.56m, 5, 100), Group(105.67m, 1, 1) },
-                new List<OrderBookGroupModel> { Group(99.87m, 1, 100), Group(98.76m, 3, 300), Group(97.62m, 2, 200), Group(96.54m, 5, 50), Group(95.43m, 1, 1) });
+                new List<OrderBookGroupModel> { Group(99.87m, 1, 100), Group(98.76m, 3, 300), Group(97.62m, 2, 200), Group(96.54m, 5, 50), Group(95.43m, 3, 2) });
         }
 
         [Fact]
@@ -46,10 +46,10 @@ namespace ProfTraderDesktop.Core.Tests
         }
 
         [Theory]
-        [InlineData(false, false, "99.87,96.54", "102.34,103.47", "99.87,102.34,103.47,96.54", "99.87,102.34,97.62")]
-        [InlineData(true, false, "99.9,96.5", "102.3,103.5", "99.9,102.3,103.5,96.5", "99.9,102.3,97.6")]
-        [InlineData(false, true, "96.54", "102.34", "102.34,96.54", "102.34,103.47")]
-        [InlineData(true, true, "96.5", "102.3", "102.3,96.5", "102.3,103.5")]
+        [InlineData(false, false, "99.87,96.54", "102.34,103.47,105.67", "99.87,102.34,103.47,96.54,105.67", "99.87,102.34,97.62,105.67")]
+        [InlineData(true, false, "99.9,96.5", "102.3,103.5,105.7", "99.9,102.3,103.5,96.5,105.7", "99.9,102.3,97.6,105.7")]
+        [InlineData(false, true, "96.54,95.43", "102.34", "102.34,96.54,95.43", "101.23,102.34,103.47,95.43")]
+        [InlineData(true, true, "96.5,95.4", "102.3", "102.3,96.5,95.4", "101.2,102.3,103.5,95.4")]
         public void AnalyzeOrderBook_FindsLevelsAndFlows(bool roundPricesToPrecision, bool compareDiagonally,
                                                         string supports, string resistances, string orderFlow, string obiOrderFlow)
         {
@@ -85,16 +85,16 @@ namespace ProfTraderDesktop.Core.Tests
 
             OrderBookAnalysis sortedAsks = service.AnalyzeOrderBook__(Book(), 1, false);
             Assert.Equal("105.67,104.56,103.47,96.54,95.43", sortedAsks.SupportsString);
-            Assert.Equal("98.76,97.62,102.34,95.43", sortedAsks.ObiOrderFlowString);
+            Assert.Equal("98.76,97.62,102.34,101.23", sortedAsks.ObiOrderFlowString);
             Assert.Equal(string.Empty, sortedAsks.ResistanceString);
 
             OrderBookAnalysis allSupports = service.AnalyzeOrderBook___(Book(), 1, false);
-            Assert.Equal("99.87,102.34,103.47,96.54", allSupports.SupportsString);
+            Assert.Equal("99.87,102.34,103.47,96.54,105.67", allSupports.SupportsString);
             Assert.Equal(string.Empty, allSupports.ResistanceString);
 
             OrderBookAnalysis old = service.AnalyzeOrderBookOld(Book(), 1, false);
             Assert.Equal("99.87,96.54", old.SupportsString);
-            Assert.Equal("102.34,103.47", old.ResistanceString);
+            Assert.Equal("102.34,103.47,105.67", old.ResistanceString);
             Assert.Equal(1.36m, old.Spread);
         }
 

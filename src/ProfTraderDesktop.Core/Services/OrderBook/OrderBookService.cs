@@ -237,10 +237,10 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
 
            bool startFromSecond = compareDiagonally ? true : false;
            smallestMaxOrderBookSum = compareDiagonally ? smallestMaxOrderBookSum - 1 : smallestMaxOrderBookSum;
-           for (int i = startFromSecond ? 1 : 0; i < smallestMaxOrderBookSum-1; i++) 
+           for (int i = 0; i < smallestMaxOrderBookSum; i++)
                                         
             {
-                int secondOrderIndex = compareDiagonally ? i+1 : i;
+                int secondOrderIndex = startFromSecond ? i+1 : i;
                 OrderBookGroupModel askOrder = processedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[secondOrderIndex];
 
