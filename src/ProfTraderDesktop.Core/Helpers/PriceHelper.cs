@@ -13,7 +13,7 @@ namespace ProfTraderDesktop.Core.Helpers
         {
             var bits = decimal.GetBits(priceDepth);
 
-            return (int)(byte)(bits[3] >> 0x10);
+            return (byte)(bits[3] >> 16);
         }
 
         /// <summary>
