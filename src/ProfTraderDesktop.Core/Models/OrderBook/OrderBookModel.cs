@@ -21,11 +21,11 @@ namespace ProfTraderDesktop.Core.Models.OrderBook
         /// <param name="rawOrderBook">The raw order book data.</param>
         public OrderBookModel(Dictionary<string, object> rawOrderBook)
         {
-            var rawbBids = rawOrderBook["bids"] as List<object>;
+            var rawBids = rawOrderBook["bids"] as List<object>;
             var rawAsks = rawOrderBook["asks"] as List<object>;
 
             Symbol = rawOrderBook["symbol"] as string;
-            Bids = CreateOrderBookEntries(rawbBids);
+            Bids = CreateOrderBookEntries(rawBids);
             Asks = CreateOrderBookEntries(rawAsks);
             TimestampUtc = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }

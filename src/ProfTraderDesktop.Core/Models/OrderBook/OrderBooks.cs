@@ -15,16 +15,16 @@ namespace ProfTraderDesktop.Core.Models.OrderBook
     }
     public class OrderBookAnalysis
     {
-        public OrderBookAnalysis(decimal spread, List<OrderLevelModel> supportLevels, List<OrderLevelModel> resistanseLevels, List<OrderLevelModel> orderFlow, List<OrderLevelModel> obiOrderFlow)
+        public OrderBookAnalysis(decimal spread, List<OrderLevelModel> supportLevels, List<OrderLevelModel> resistanceLevels, List<OrderLevelModel> orderFlow, List<OrderLevelModel> obiOrderFlow)
         {
             Spread = spread;
             SupportLevels = supportLevels;
-            ResistanceLevels = resistanseLevels;
+            ResistanceLevels = resistanceLevels;
             OrderFlow = orderFlow;
             ObiOrderFlow = obiOrderFlow;
 
             SupportsString = string.Join(",", supportLevels.Select(l => l.Price));
-            ResistanceString = string.Join(",", resistanseLevels.Select(l => l.Price));
+            ResistanceString = string.Join(",", resistanceLevels.Select(l => l.Price));
             OrderFlowString = string.Join(",", orderFlow.Select(l => l.Price));
             ObiOrderFlowString = string.Join(",", obiOrderFlow.Select(l => l.Price));
 

@@ -97,9 +97,9 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
             }
 
             decimal minAsksPrice = sortedAsks.Min(o => o.AveragePrice);
-            decimal maxBidesPrice = processedBids.Max(o => o.AveragePrice);
+            decimal maxBidsPrice = processedBids.Max(o => o.AveragePrice);
 
-            decimal spreadUnrounded = (minAsksPrice - maxBidesPrice);
+            decimal spreadUnrounded = (minAsksPrice - maxBidsPrice);
             return new OrderBookAnalysis(spreadUnrounded, asksOrderLevels, bidsOrderLevels, orderFlow, obiflow);
         }
 
@@ -156,9 +156,9 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
             }
 
             decimal minAsksPrice = processedAsks.Min(o => o.AveragePrice);
-            decimal maxBidesPrice = processedBids.Max(o => o.AveragePrice);
+            decimal maxBidsPrice = processedBids.Max(o => o.AveragePrice);
 
-            decimal spreadUnrounded = (minAsksPrice - maxBidesPrice);
+            decimal spreadUnrounded = (minAsksPrice - maxBidsPrice);
             return new OrderBookAnalysis(spreadUnrounded, supportLevels, resistanceLevels, orderFlow, obiflow);
         }
         public OrderBookAnalysis AnalyzeOrderBookOld(GroupedOrderBookModel groupedOrderBook,
@@ -213,9 +213,9 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
             }
 
             decimal minAsksPrice = processedAsks.Min(o => o.AveragePrice);
-            decimal maxBidesPrice = processedBids.Max(o => o.AveragePrice);
+            decimal maxBidsPrice = processedBids.Max(o => o.AveragePrice);
 
-            decimal spreadUnrounded = (minAsksPrice - maxBidesPrice);
+            decimal spreadUnrounded = (minAsksPrice - maxBidsPrice);
            return new OrderBookAnalysis(spreadUnrounded, supportLevels, resistanceLevels, orderFlow, obiflow);
         }
         public OrderBookAnalysis AnalyzeOrderBook(GroupedOrderBookModel groupedOrderBook,
@@ -275,9 +275,9 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
             }
 
             decimal minAsksPrice = processedAsks.Min(o => o.AveragePrice);
-            decimal maxBidesPrice = processedBids.Max(o => o.AveragePrice);
+            decimal maxBidsPrice = processedBids.Max(o => o.AveragePrice);
 
-            decimal spreadUnrounded = (minAsksPrice - maxBidesPrice);
+            decimal spreadUnrounded = (minAsksPrice - maxBidsPrice);
             return new OrderBookAnalysis(spreadUnrounded, supportLevels, resistanceLevels, orderFlow, obiflow);
         }
 
