@@ -235,7 +235,7 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
                                         ? processedAsks.Count
                                         : processedBids.Count;
 
-           bool startFromSecond = compareDiagonally ? true : false;
+           bool startFromSecond = compareDiagonally;
            smallestMaxOrderBookSum = compareDiagonally ? smallestMaxOrderBookSum - 1 : smallestMaxOrderBookSum;
            for (int i = 0; i < smallestMaxOrderBookSum; i++)
                                         
