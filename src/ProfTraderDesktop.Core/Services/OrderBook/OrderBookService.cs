@@ -52,8 +52,6 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
                 OrderBookGroupModel askOrder = sortedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[i];
 
-                decimal priceDiff = askOrder.AveragePrice - bidOrder.AveragePrice;
-                decimal quantityDiff = askOrder.AverageQuantity - bidOrder.AverageQuantity;
                 decimal sumDiff = askOrder.AverageSum - bidOrder.AverageSum;
                 double obi = (double)((bidOrder.AverageQuantity - askOrder.AverageQuantity) / (bidOrder.AverageQuantity + askOrder.AverageQuantity));
 
@@ -124,8 +122,6 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
                 OrderBookGroupModel askOrder = processedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[i];
 
-                decimal priceDiff = askOrder.AveragePrice - bidOrder.AveragePrice;
-                decimal quantityDiff = askOrder.AverageQuantity - bidOrder.AverageQuantity;
                 decimal sumDiff = askOrder.AverageSum - bidOrder.AverageSum;
                 double obi = (double)((bidOrder.AverageQuantity - askOrder.AverageQuantity) / (bidOrder.AverageQuantity + askOrder.AverageQuantity));
 
@@ -182,8 +178,6 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
                 OrderBookGroupModel askOrder = processedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[i];
 
-                decimal priceDiff = askOrder.AveragePrice - bidOrder.AveragePrice;
-                decimal quantityDiff = askOrder.AverageQuantity - bidOrder.AverageQuantity;
                 decimal sumDiff = askOrder.AverageSum - bidOrder.AverageSum;
                 double obi = (double)((bidOrder.AverageQuantity - askOrder.AverageQuantity) / (bidOrder.AverageQuantity + askOrder.AverageQuantity));
 
@@ -244,8 +238,6 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
                 OrderBookGroupModel askOrder = processedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[secondOrderIndex];
 
-                decimal priceDiff = askOrder.AveragePrice - bidOrder.AveragePrice;
-                decimal quantityDiff = askOrder.AverageQuantity - bidOrder.AverageQuantity;
                 decimal sumDiff = askOrder.AverageSum - bidOrder.AverageSum;
                 double obi = (double)((bidOrder.AverageQuantity - askOrder.AverageQuantity) / (bidOrder.AverageQuantity + askOrder.AverageQuantity));
 
