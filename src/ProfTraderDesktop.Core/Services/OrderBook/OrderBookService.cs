@@ -43,11 +43,11 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
 
             var sortedAsks = processedAsks.OrderByDescending(a => a.AveragePrice).ToList();
 
-            int smallestMaxOrderBookSum = sortedAsks.Count < processedBids.Count
+            int pairCount = sortedAsks.Count < processedBids.Count
                                         ? sortedAsks.Count
                                         : processedBids.Count;
 
-            for (int i = 0; i < smallestMaxOrderBookSum; i++)
+            for (int i = 0; i < pairCount; i++)
             {
                 OrderBookGroupModel askOrder = sortedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[i];
@@ -113,11 +113,11 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
             List<OrderLevelModel> orderFlow = new List<OrderLevelModel>();
             List<OrderLevelModel> obiflow = new List<OrderLevelModel>();
 
-            int smallestMaxOrderBookSum = processedAsks.Count < processedBids.Count
+            int pairCount = processedAsks.Count < processedBids.Count
                                         ? processedAsks.Count
                                         : processedBids.Count;
 
-            for (int i = 0; i < smallestMaxOrderBookSum; i++)
+            for (int i = 0; i < pairCount; i++)
             {
                 OrderBookGroupModel askOrder = processedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[i];
@@ -169,11 +169,11 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
             List<OrderLevelModel> orderFlow = new List<OrderLevelModel>();
             List<OrderLevelModel> obiflow = new List<OrderLevelModel>();
 
-            int smallestMaxOrderBookSum = processedAsks.Count < processedBids.Count
+            int pairCount = processedAsks.Count < processedBids.Count
                                         ? processedAsks.Count
                                         : processedBids.Count;
 
-            for (int i = 0; i < smallestMaxOrderBookSum; i++)
+            for (int i = 0; i < pairCount; i++)
             {
                 OrderBookGroupModel askOrder = processedAsks[i];
                 OrderBookGroupModel bidOrder = processedBids[i];
@@ -225,13 +225,13 @@ namespace ProfTraderDesktop.Core.Services.OrderBook
             List<OrderLevelModel> orderFlow = new List<OrderLevelModel>();
             List<OrderLevelModel> obiflow = new List<OrderLevelModel>();
 
-            int smallestMaxOrderBookSum = processedAsks.Count < processedBids.Count
+            int pairCount = processedAsks.Count < processedBids.Count
                                         ? processedAsks.Count
                                         : processedBids.Count;
 
            bool startFromSecond = compareDiagonally;
-           smallestMaxOrderBookSum = compareDiagonally ? smallestMaxOrderBookSum - 1 : smallestMaxOrderBookSum;
-           for (int i = 0; i < smallestMaxOrderBookSum; i++)
+           pairCount = compareDiagonally ? pairCount - 1 : pairCount;
+           for (int i = 0; i < pairCount; i++)
                                         
             {
                 int secondOrderIndex = startFromSecond ? i+1 : i;
